@@ -185,6 +185,17 @@ namespace LightControlVELRANEX_Library
         }
 
 
+        private ClsData.CmdSetting GetNowSetting()
+        {
+            ClsData.CmdSetting nowSetting = new ClsData.CmdSetting();
+            nowSetting.mode = setting.mode;
+            nowSetting.channel = setting.channel;
+            nowSetting.dimmer = setting.dimmer;
+            nowSetting.lightMode = setting.lightMode;
+            nowSetting.powerOnOff = setting.powerOnOff;
+            return nowSetting;
+        }
+
         public delegate void AddMessageDelegate(string strRecv, string strCommentRcv);
 
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)

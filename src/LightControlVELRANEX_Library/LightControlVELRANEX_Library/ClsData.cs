@@ -43,6 +43,18 @@ namespace LightControlVELRANEX_Library
             Ch8,
             ChAll
         }
+        //LED 채널 번호 (channel 속성 값)
+        public static class Led1_5ch
+        {
+            public const int Led_CH1 = (int)ChannelType.Ch1;
+            public const int Led_CH2 = (int)ChannelType.Ch2;
+            public const int Led_CH3 = (int)ChannelType.Ch3;
+            public const int Led_CH4 = (int)ChannelType.Ch4;
+            public const int Led_CH5 = (int)ChannelType.Ch5;
+            public const int Led_CH6 = (int)ChannelType.Ch6;
+            public const int Led_CH7 = (int)ChannelType.Ch7;
+            public const int Led_CH8 = (int)ChannelType.Ch8;
+        }
         //점등/소등
         public enum OnOffType
         {
