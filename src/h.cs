@@ -41,6 +41,7 @@ namespace LightControlVELRANEX_Library
 
         private void AddMessage(string strRecv, string strCommentRcv)
         {
+            Console.WriteLine(strRecv + " " + strCommentRcv);
         }
 
         private void UpdateDimmerAndCh(int nCh, int nValue)
@@ -179,6 +180,7 @@ namespace LightControlVELRANEX_Library
                 strDecodeMsg = "";
 
                 ErrorCode = setting.CheckReceiveCommand(ref strRecv, ref strRcvCmd, GetNowSetting(), (Enum)setting.protcol, ref strDecodeMsg);
+                my(strRecv, strRcvCmd);
             }
             GC.KeepAlive(this);
 
