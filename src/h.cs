@@ -210,6 +210,10 @@ namespace LightControlVELRANEX_Library
 
         private void ReleaseResources()
         {
+            if (Command != null)
+            {
+                Command.Close();
+            }
         }
 
         public void Dispose()

@@ -127,4 +127,31 @@ public class ControllerConnectionTests
         Assert.False(connect.Result);
     }
 
+    [Fact]
+    public void DisConnectAndDispose_CloseTheConnection()
+    {
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        try
+        {
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            ManagementMain disconnected = new ManagementMain();
+            ManagementMain disposed = new ManagementMain();
+            Assert.True(disconnected.Connect("127.0.0.1", port));
+            Assert.True(disposed.Connect("127.0.0.1", port));
+            using (TcpClient first = listener.AcceptTcpClient())
+            using (TcpClient second = listener.AcceptTcpClient())
+            {
+                first.ReceiveTimeout = second.ReceiveTimeout = 5000;
+                disconnected.DisConnect();
+                disposed.Dispose();
+                Assert.Equal(0, first.GetStream().Read(new byte[1], 0, 1));
+                Assert.Equal(0, second.GetStream().Read(new byte[1], 0, 1));
+            }
+        }
+        finally
+        {
+            listener.Stop();
+        }
+    }
 }
