@@ -133,6 +133,10 @@ public class CommandTests
         reply = "@00N0351";
         data.CheckReceiveCommandComSet(ref reply, ref comment);
         Assert.Equal("NG 설정 범위를 벗어난 오류", comment);
+
+        data.communicationSetting = (int)ClsData.CommunicationSettingType.IpSubnetGateWay;
+        data.MakeSendCommandComSet(ref command, ref comment);
+        Assert.StartsWith("@00E01192.168.000.002\r\nE02", command);
     }
 
     [Fact]

@@ -1907,7 +1907,7 @@ namespace LightControlVELRANEX_Library
                 string chk_subnet = ClsUtility.ShapeIpAddress(subNetMask);
                 string chk_gateway = ClsUtility.ShapeIpAddress(defaultGateway);
                 string chk_recport = string.Format("{0:00000}", receivePortNo);
-                command = addr + chk_ipaddress + "\r\n" + "E02" + chk_subnet + "\r\n" +
+                command = "E01" + chk_ipaddress + "\r\n" + "E02" + chk_subnet + "\r\n" +
                           "E04" + chk_recport + "\r\n" + "E03" + chk_gateway;
                 comment = "IP 주소" + chk_ipaddress + "\r\n" + "서브넷 마스크" + chk_subnet + "\r\n" +
                           "수신 포트" + chk_recport + "\r\n" + "기본 게이트웨이 " + chk_gateway;
