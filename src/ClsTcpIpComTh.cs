@@ -24,7 +24,7 @@ namespace LightControlVELRANEX_Library
         private const int ConnectWaitTime   = 3000;
         private const int ReceiveWaitTime = 100;
 
-        private static bool flgReceiveFinish;
+        private bool flgReceiveFinish;
         private string strSend;
         private string strReceive;
         private const int RetryCount = 3;
@@ -37,7 +37,7 @@ namespace LightControlVELRANEX_Library
 
         private System.Windows.Forms.Timer TimeoutTimer;
 
-        private static ManualResetEvent manualEvent = null;
+        private ManualResetEvent manualEvent = null;
         private int retryCnt;
         /// <summary>
         /// TCP/IPのコンストラクタ
@@ -68,6 +68,11 @@ namespace LightControlVELRANEX_Library
             try
             { 
                 manualEvent.Reset();
+
+                if (objSck == null)
+                {
+                    objSck = new TcpClient();
+                }
 
                 Debug.WriteLine("connected =" + objSck.Connected);
 
@@ -262,6 +267,7 @@ namespace LightControlVELRANEX_Library
             }
             TimeoutTimer.Stop();
             flgReceiveFinish = true;
+            retryCnt = 0;
 
             Console.WriteLine(strReceive);
 
@@ -322,6 +328,7 @@ namespace LightControlVELRANEX_Library
                 return;
             }
             flgReceiveFinish = true;
+            retryCnt = 0;
 
             if (TimeoutTimer != null)
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -90,13 +91,18 @@ public class ControllerConnectionTests
             });
             Enum result = null;
             string replied = null;
+            int calls = 0;
             com.Send("@00F10077\r\n");
-            Assert.True(com.ReceiveStart((code, text) => { replied = text; result = code; }));
+            Assert.True(com.ReceiveStart((code, text) => { replied = text; result = code; calls++; }));
             Assert.True(PumpUntil(() => result != null, 5000));
             Assert.Equal(ClsData.ErrorCode.NoError, result);
             Assert.Equal("@00OEF\r\n", replied);
             Assert.Equal(2, controller.Result);
+
+            // a second controller object leaves this one's finished receive as it is
+            new ClsTcpIpComTh("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
             com.Close();
+            Assert.Equal(1, calls);
         }
         finally
         {
@@ -105,13 +111,65 @@ public class ControllerConnectionTests
     }
 
     [Fact]
-    public void UnreachableController_WithErrorBoxesOff_OpenIsFalseWithoutABox()
+    public void AnUnansweredCommandAfterAnsweredOnes_IsStillResentThreeTimes_ThenTimesOut()
     {
-        ClsTcpIpComTh com = new ClsTcpIpComTh("127.0.0.1", FreePort());
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        try
+        {
+            ClsTcpIpComTh com = new ClsTcpIpComTh("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+            com.SetEnableMsgbox(false);
+            Assert.True(com.Open());
+            using (TcpClient controller = listener.AcceptTcpClient())
+            {
+                NetworkStream stream = controller.GetStream();
+                StreamReader reader = new StreamReader(stream, Encoding.ASCII);
+                byte[] reply = Encoding.ASCII.GetBytes("@00OEF\r\n");
+                List<Enum> results = new List<Enum>();
+                for (int answered = 0; answered < 3; answered++)
+                {
+                    com.Send("@00F10077\r\n");
+                    com.ReceiveStart((code, text) => results.Add(code));
+                    reader.ReadLine();
+                    stream.Write(reply, 0, reply.Length);
+                    Assert.True(PumpUntil(() => results.Count == answered + 1, 5000));
+                }
+                com.Send("@00F10077\r\n");
+                com.ReceiveStart((code, text) => results.Add(code));
+                Assert.True(PumpUntil(() => results.Count == 4, 8000));
+                Assert.Equal(ClsData.ErrorCode.Timeout, results[3]);
+                byte[] received = new byte[controller.Available];
+                stream.Read(received, 0, received.Length);
+                Assert.Equal("@00F10077\r\n@00F10077\r\n@00F10077\r\n", Encoding.ASCII.GetString(received));
+                com.Close();
+            }
+        }
+        finally
+        {
+            listener.Stop();
+        }
+    }
+
+    [Fact]
+    public void UnreachableController_WithErrorBoxesOff_OpenIsFalseWithoutABox_AndTrueOnceItListens()
+    {
+        int port = FreePort();
+        ClsTcpIpComTh com = new ClsTcpIpComTh("127.0.0.1", port);
         com.SetEnableMsgbox(false);
         Task<bool> open = Task.Run(() => com.Open());
         Assert.True(open.Wait(10000), "Open waited, as for a click on an error box");
         Assert.False(open.Result);
+
+        TcpListener listener = new TcpListener(IPAddress.Loopback, port);
+        listener.Start();
+        try
+        {
+            Assert.True(com.Open());
+        }
+        finally
+        {
+            listener.Stop();
+        }
     }
 
     [Fact]
