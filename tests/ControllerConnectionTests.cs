@@ -10,8 +10,8 @@ using System.Windows.Forms;
 using LightControlVELRANEX_Library;
 using Xunit;
 
-// The controller is played by a TcpListener on 127.0.0.1. These tests share ClsTcpIpComTh's
-// static receive flag and Console, so they stay in this one class and run one after another.
+// The controller is played by a TcpListener on 127.0.0.1. These tests share Console and
+// the error boxes (Application.OpenForms), so they stay in this one class and run one after another.
 public class ControllerConnectionTests
 {
     private static int FreePort()
