@@ -28,7 +28,6 @@ namespace LightControlVELRANEX_Library
             {
                 MessageBox.Show(msg, title, MessageBoxButtons.OK, icon);
             }
-            GC.KeepAlive(this);
         }
 
         public abstract bool Open();

@@ -952,9 +952,6 @@ namespace LightControlVELRANEX_Library
                 strret = strret + "\n";
             }
 
-            //gc.
-            GC.KeepAlive(this);
-
             //return errocode
             return ErrorCode.NoError;
         }
@@ -1085,9 +1082,6 @@ namespace LightControlVELRANEX_Library
                 strret = strret + "\n";
             }
 
-            //gc.
-            GC.KeepAlive(this);
-
             return ErrorCode.NoError;
         }
 
@@ -1135,7 +1129,6 @@ namespace LightControlVELRANEX_Library
            if(null == rcvcmd || 0 == rcvcmd.Length)
            {
                 rcvcmd = "데이터가 없습니다";
-                GC.KeepAlive(this);
                 return ErrorCode.NoData;
            }
            else
@@ -1179,7 +1172,6 @@ namespace LightControlVELRANEX_Library
 
                     if(chk_recmd != chk_ret_sum)
                     {
-                        GC.KeepAlive(this);
                         return ErrorCode.InvalidRcvChecksum;
                     }
                 }
@@ -1203,7 +1195,6 @@ namespace LightControlVELRANEX_Library
 
                     if(chk_checksum != rcvcmd_checksum)
                     {
-                        GC.KeepAlive(this);
                         return ErrorCode.InvalidRcvChecksum;
                     }
                 }
@@ -1238,7 +1229,6 @@ namespace LightControlVELRANEX_Library
                             }
                         }
 
-                        GC.KeepAlive(this);
                         return ErrorCode.NoError;
                     }
                     else if (result_cd == "N")
@@ -1273,7 +1263,6 @@ namespace LightControlVELRANEX_Library
                             rcvcmd = rcvcmd.Remove(3, 2);
                         }
 
-                        GC.KeepAlive(this);
                         return ErrorCode.NoError;
                     }
                     else if (result_cd == "N")
@@ -1308,7 +1297,6 @@ namespace LightControlVELRANEX_Library
                             rcvcmd = rcvcmd.Remove(4, 2);
                         }
                         
-                        GC.KeepAlive(this);
                         return ErrorCode.NoError;
                     }
                     else if (result_cd == "N")
@@ -1337,8 +1325,6 @@ namespace LightControlVELRANEX_Library
                     rcvcmd = "이상 명령 오류";
                 }
                 
-                GC.KeepAlive(this);
-
                 //return errorcode
                 return ErrorCode.NoError;
             } 
@@ -1396,7 +1382,6 @@ namespace LightControlVELRANEX_Library
             {
                 comment = "시간";
                 decision = "×";
-                GC.KeepAlive(this);
                 return ErrorCode.NoData;
             }
             else
@@ -1411,7 +1396,6 @@ namespace LightControlVELRANEX_Library
                 {
                     comment = "OK";
                     decision = "○";
-                    GC.KeepAlive(this);
                     return ErrorCode.NoError;
                 }
 
@@ -1445,7 +1429,6 @@ namespace LightControlVELRANEX_Library
                     if (wk != checksum_cal)
                     {
                         comment = "수신 체크섬 오류";
-                        GC.KeepAlive(this);
                         return ErrorCode.InvalidRcvChecksum;
                     }
                 }
@@ -1456,7 +1439,6 @@ namespace LightControlVELRANEX_Library
                 else
                 {
                     comment = "수신 명령 길이 오류";
-                    GC.KeepAlive(this);
                     return ErrorCode.InvalidRcvLength;
                 }
 
@@ -1469,7 +1451,6 @@ namespace LightControlVELRANEX_Library
                         if ("FF" == wk2)
                         {
                             comment = "전 채널 지정할 수없는";
-                            GC.KeepAlive(this);
                             return ErrorCode.InvalidRcvOutRange;
                         }
                         if (resultCode == "O")
@@ -1509,7 +1490,6 @@ namespace LightControlVELRANEX_Library
                         if ("FF" == wk2)
                         {
                             comment = "전 채널 지정할 수없는";
-                            GC.KeepAlive(this);
                             return ErrorCode.InvalidRcvOutRange;
                         }
                         if (resultCode == "O")	// 채널 Ok 체크
@@ -1535,8 +1515,6 @@ namespace LightControlVELRANEX_Library
                     }
                 }
    
-                GC.KeepAlive(this);
-
                 //return errorcode
                 return ErrorCode.NoError;
             }
@@ -1597,7 +1575,6 @@ namespace LightControlVELRANEX_Library
             {
                 comment = "시간";
                 decision = "×";
-                GC.KeepAlive(this);
                 return ErrorCode.NoData;
             }
             else
@@ -1654,7 +1631,6 @@ namespace LightControlVELRANEX_Library
                     if(wk2 != checksum_calss)
                     {
                         comment = "수신 체크섬 오류";
-                        GC.KeepAlive(this);
                         return ErrorCode.InvalidRcvChecksum;
                     }
                 }
@@ -1667,7 +1643,6 @@ namespace LightControlVELRANEX_Library
                 else
                 {
                     comment = "수신 명령 길이 오류";
-                    GC.KeepAlive(this);
                     return ErrorCode.InvalidRcvLength;
                 }
 
@@ -1679,7 +1654,6 @@ namespace LightControlVELRANEX_Library
                     if("FF" == wk3)
                     {
                         comment = "전 채널 지정할 수없는";
-                        GC.KeepAlive(this);
                         return ErrorCode.InvalidRcvOutRange;
                     }
                     if(wk5 == "O")	
@@ -1830,8 +1804,6 @@ namespace LightControlVELRANEX_Library
                     }
                 }
 
-                GC.KeepAlive(this);
-
                 //return errorcode
                 return ErrorCode.NoError;
             }
@@ -1930,9 +1902,6 @@ namespace LightControlVELRANEX_Library
             }
 
 
-            //gc.
-            GC.KeepAlive(this);
-
             //return errocode
             return ErrorCode.NoError;
         }
@@ -1995,7 +1964,6 @@ namespace LightControlVELRANEX_Library
                 if(wk2 != checksum_calss)
                 {
                     comment = "수신 체크섬 오류";
-                    GC.KeepAlive(this);
                     return ErrorCode.InvalidRcvChecksum;
                 }
             }
@@ -2008,7 +1976,6 @@ namespace LightControlVELRANEX_Library
             else
             {
                 comment = "수신 명령 길이 오류";
-                GC.KeepAlive(this);
                 return ErrorCode.InvalidRcvLength;
             }
 
@@ -2047,8 +2014,6 @@ namespace LightControlVELRANEX_Library
             }
                 
            
-            GC.KeepAlive(this);
-
             //return errorcode
             return ErrorCode.NoError;
         }
@@ -2093,8 +2058,6 @@ namespace LightControlVELRANEX_Library
             checksum_result2 = btonew.ToString("X2");
 
             checksum_result = checksum_result2.Substring(checksum_result2.Length - 2, 2);
-
-            GC.KeepAlive(this);
 
             return checksum_result;
         }
@@ -2239,8 +2202,6 @@ namespace LightControlVELRANEX_Library
             {
                 strcmd = strcmd + string.Format("{0:0}", 0);
             }
-
-            GC.KeepAlive(this);
         }
     }
 }

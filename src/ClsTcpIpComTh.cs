@@ -110,7 +110,6 @@ namespace LightControlVELRANEX_Library
         private void ConnectCallback(IAsyncResult ar)
         {
             manualEvent.Set();
-            GC.KeepAlive(this);
         }
         /// <summary>
         /// 閉じる処理
@@ -127,7 +126,6 @@ namespace LightControlVELRANEX_Library
             //クローズ
             objStm.Close();
             objSck.Close();
-            GC.KeepAlive(this);
         }
         /// <summary>
         /// 送信
@@ -144,7 +142,6 @@ namespace LightControlVELRANEX_Library
             }
             if (objSck.Connected == false)
             {
-                GC.KeepAlive(this);
                 return;
             }
             strSend = str;
@@ -169,7 +166,6 @@ namespace LightControlVELRANEX_Library
                 ErrorMsg("보낼 수 없습니다. 통신 설정을 점검하십시오.", MessageBoxIcon.Hand, "전송 오류");
                 objStm.Close();
                 objStm.Close();
-                GC.KeepAlive(this);
             }
 
         }
@@ -185,7 +181,6 @@ namespace LightControlVELRANEX_Library
             }
             if (objSck.Connected == false)
             {
-                GC.KeepAlive(this);
                 return false;
             }
             bool bReceiveStart = true;
@@ -205,7 +200,6 @@ namespace LightControlVELRANEX_Library
                 objStm.Close();
                 bReceiveStart = false;
             }
-            GC.KeepAlive(this);
 
             return bReceiveStart;
         }
@@ -277,7 +271,6 @@ namespace LightControlVELRANEX_Library
             {
                 callbackDelegate(returnValue, strReceive);
             }
-            GC.KeepAlive(this);
         }
 
         private void RaceiveTimeout(System.Object sender, EventArgs e)
@@ -293,7 +286,6 @@ namespace LightControlVELRANEX_Library
             Send(strSend);
             Console.WriteLine("RetrySend:" + String.Format("{0:00}", retryCnt));
             Console.WriteLine("RetryReceive:" + String.Format("{0:00}", retryCnt));
-            GC.KeepAlive(this);
         }
 
         void Retry()
@@ -314,7 +306,6 @@ namespace LightControlVELRANEX_Library
             }
             catch (ThreadStateException)
             { }
-            GC.KeepAlive(this);
         }
 
         public override  void Abort()
@@ -348,7 +339,6 @@ namespace LightControlVELRANEX_Library
                     callbackDelegate(ClsData.ErrorCode.Timeout, "");
                 }
             }
-            GC.KeepAlive(this);
         }
 
 

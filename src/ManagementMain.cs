@@ -1,7 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
-using System.Runtime.ConstrainedExecution;
-using System.Security;
 
 namespace LightControlVELRANEX_Library
 {
@@ -35,8 +32,6 @@ namespace LightControlVELRANEX_Library
 
             setting.powerSeries = 0;//FSPモード
             setting.mode = 0;       //W/B LEDモード
-
-            GC.KeepAlive(this);
         }
 
         private void AddMessage(string strRecv, string strCommentRcv)
@@ -102,8 +97,6 @@ namespace LightControlVELRANEX_Library
                     setting.dimmer = nValue;
                     break;
             }
-
-            GC.KeepAlive(this);
         }
         /// <summary>
         /// 接続ボタン押下時の処理
@@ -114,7 +107,6 @@ namespace LightControlVELRANEX_Library
             
             if (Command.Open() == false)
             {
-                GC.KeepAlive(this);
                 return false;
             }
             return true ;
@@ -125,7 +117,6 @@ namespace LightControlVELRANEX_Library
         public bool DisConnect()
         {
             Command.Close();
-            GC.KeepAlive(this);
             return true;
         }
         /// <summary>
@@ -150,7 +141,6 @@ namespace LightControlVELRANEX_Library
 
             if (ErrorCode.Equals( ClsData.ErrorCode.NoError) == false)
             {
-                GC.KeepAlive(this);
                 return false;
             }
 
@@ -160,7 +150,6 @@ namespace LightControlVELRANEX_Library
             bRet = Command.ReceiveStart(GetReceiveResult);
             if (bRet == false)
             {
-                GC.KeepAlive(this);
                 return false;
             }
             return true;
@@ -182,7 +171,6 @@ namespace LightControlVELRANEX_Library
                 ErrorCode = setting.CheckReceiveCommand(ref strRecv, ref strRcvCmd, GetNowSetting(), (Enum)setting.protcol, ref strDecodeMsg);
                 my(strRecv, strRcvCmd);
             }
-            GC.KeepAlive(this);
 
         }
 
@@ -200,7 +188,7 @@ namespace LightControlVELRANEX_Library
 
         public delegate void AddMessageDelegate(string strRecv, string strCommentRcv);
 
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected virtual void Dispose(bool disposing)
         {
             if (disposing)
             {
@@ -220,7 +208,6 @@ namespace LightControlVELRANEX_Library
         {
             Dispose(true);
             GC.SuppressFinalize(this);
-            GC.KeepAlive(this);
         }
 
 
