@@ -665,14 +665,12 @@ namespace LightControlVELRANEX_Library
         public ErrorCode MakeSendCommandPSB3_PSCC_PD3(ref string strret, ref string comment)
         {
             string command;
-            string args;
             string strcom = "@";
             string addr_tmp = null;
             string check_sum = null;
 
             strcom = "@";
             command = "";
-            args = "";
             addr_tmp = "";
             check_sum = "";
             strret = "";
@@ -941,7 +939,6 @@ namespace LightControlVELRANEX_Library
             //exec
             if (checksum_set)
             {
-                check_sum = "";
                 check_sum = this.GetChecksum(strret);
                 strret = strret + check_sum + "\r";
                 strret = strret + "\n";
@@ -960,18 +957,14 @@ namespace LightControlVELRANEX_Library
         public ErrorCode MakeSendCommandPFBR(ref string strret, ref string comment)
         {
             string command;
-            string args;
             string strcom = "@";
             string addr;
-            string addr_tmp = null;
             string check_sum = null;
             string id_tmp = null;
 
             strcom = "@";
             command = "";
-            args = "";
             addr = "00";
-            addr_tmp = "";
             check_sum = "";
             id_tmp = "0";
             strret = "";
@@ -1071,7 +1064,6 @@ namespace LightControlVELRANEX_Library
             //merge command code & checksum
             if (checksum_set)
             {
-                check_sum = "";
                 check_sum = this.GetChecksum(strret);
                 strret = strret + check_sum + "\r";
                 strret = strret + "\n";
@@ -1088,7 +1080,6 @@ namespace LightControlVELRANEX_Library
         public Enum CheckReceiveCommand(ref string rcvcmd, ref string comment, ValueType setting, Enum protcolSet, ref string decision)
         {
             Enum ret = null; 
-            ret = null;
 
             if(3 == power_series)
             {
@@ -1104,10 +1095,7 @@ namespace LightControlVELRANEX_Library
 
         public Enum CheckReceiveCommand_settingcheck(ref string rcvcmd, string sendcmd, Enum protcolSet)
         {
-           string rcv_tmp = null;
-           string tmp_ans = null;
            string result_cd = null;
-           string result_msg_cd = null;
            string chk_ret_sum = null;
            string chk_ret = null;
            string chk_sum = null;
@@ -1118,8 +1106,6 @@ namespace LightControlVELRANEX_Library
            string rcvset_tmp = null;
            string ret_check = null;
    
-           rcv_tmp = "";
-           tmp_ans = "";
            result_cd = "";
            
            int byte_size = 0;
@@ -1177,13 +1163,11 @@ namespace LightControlVELRANEX_Library
                 }
                 else if(byte_size + 1 == rcvcmd.Length) 
                 {
-                    byte_size = byte_size + 1;   // 아스키 인터페이스
-                    byte_size = byte_size - 1;
+                    // 아스키 인터페이스
                 }
                 else if(byte_size2 + 1 == rcvcmd.Length)
                 {
-                    byte_size = byte_size + 1;   // 아스키 인터페이스
-                    byte_size = byte_size - 1;
+                    // 아스키 인터페이스
                 }
                 else if(byte_size2 + 3 == rcvcmd.Length) 
                 {
@@ -1204,7 +1188,6 @@ namespace LightControlVELRANEX_Library
                 }
                 
                 //결과치 확인
-                result_msg_cd = rcvcmd.Substring(1, 2);
                 result_cd = rcvcmd.Substring(3, 1);
                 
                 //ok 확인 //버전체크 //상태확인 //명령어확인
@@ -1332,50 +1315,21 @@ namespace LightControlVELRANEX_Library
 
         public Enum CheckReceiveCommand_PFBR(ref string rcvcmd, ref string comment, ValueType setting, Enum protcolSet, ref string decision)
         {
-            Enum ret;
             string resultCode;
             int setcmd_size;
             int setcmd_size2 = 5; 
 
-            string checksum_algo;
-            string checksum_algo2;
             string wk_temp;
-            string errorCode;
             string checksum_cal;
-            string rcvcmd_checksum;
             string resultStr;
             string wk;
             string wk2;
             string wk3;
-            string wk4;
-            string wk5;
-            string rcvStrTemp;
-            string wk6;
 
-            checksum_algo = null;
-            checksum_algo2 = null;
-
-            rcvcmd_checksum = null;
-            wk = null;
-            wk2 = null;
-            resultCode = null;
-            checksum_cal = null;
-            wk3 = null;
-            wk4 = null;
-            wk5 = null;
-            wk_temp = null;
-            wk6 = null;
-
-            checksum_algo = "";
-            checksum_algo2 = "";
-
-            rcvcmd_checksum = "";
             wk = "";
             wk2 ="" ;
             checksum_cal = "";
-            errorCode = "";
 
-            rcvStrTemp = "";
             setcmd_size = 0;
 
             if (rcvcmd == null || rcvcmd.Length == 0)
@@ -1389,7 +1343,6 @@ namespace LightControlVELRANEX_Library
                 comment = "";
                 decision = "×";
 
-                checksum_algo = "@";
                 resultCode = rcvcmd.Substring(3, 1);
 
                 if (resultCode == "O")
@@ -1523,11 +1476,6 @@ namespace LightControlVELRANEX_Library
         //retrun command analysis
         public Enum CheckReceiveCommand_PSB3_PSCC_PD3(ref string rcvcmd, ref string comment, ValueType setting, Enum protcolSet, ref string decision)
         {
-            Enum ret;
-            string resultCode;
-   
-            string wk_temp;
-            
             string wk;
             string wk2;
             string wk3;
@@ -1535,40 +1483,13 @@ namespace LightControlVELRANEX_Library
             string wk5;
             string wk6;
 
-            string ret_sum;
-            string errorCode;
             string checksum_calss;
-            string rcvcmd_checksum;
 
-            string checksum_algo;
-            string checksum_algo2;
-            string rcvStrTemp;
             string resultStr;
             LightType index;
             int setcmd_size;
             int setcmd_size2 = 5; 
 
-            ret = null;
-            resultCode = null;
-            wk_temp = null; 
-            wk = null;
-            wk2 = null;
-            wk3 = null;
-            wk4 = null;
-            wk5 = null;
-            ret_sum = null;
-            errorCode = null;
-            checksum_calss = null;
-            rcvcmd_checksum = null;
-            checksum_algo = null;
-            checksum_algo2 = null;
-            rcvStrTemp = null; 
-            resultStr = null;
-
-            checksum_algo = "";
-            checksum_algo2 = "";
-
-            rcvStrTemp = "";
             setcmd_size = 0; 
 
             if (rcvcmd == null || rcvcmd.Length == 0)
@@ -1581,8 +1502,6 @@ namespace LightControlVELRANEX_Library
             {
                 comment = "";
                 decision = "×";
-
-                checksum_algo = "@";
 
                 //채널 체크
                 if( ((CmdSetting)setting).mode == (int)ModeType.ModeDimmer || ((CmdSetting)setting).mode == (int)ModeType.ModeLight)
@@ -1813,14 +1732,12 @@ namespace LightControlVELRANEX_Library
         public ErrorCode MakeSendCommandComSet(ref string strret, ref string comment)
         {
             string command;
-            string args;
             string strcom = "@";
             string addr;
             string check_sum = null;
 
             strcom = "@";
             command = "";
-            args = "";
             addr = "";
             check_sum = "";
             strret = "";
@@ -1890,7 +1807,6 @@ namespace LightControlVELRANEX_Library
             //merge command code & checksum
             if(checksum_set)
             {
-                check_sum = "";
                 check_sum = this.GetChecksum(strret);
                 strret = strret + check_sum + "\r";
                 strret = strret + "\n";
@@ -1901,51 +1817,24 @@ namespace LightControlVELRANEX_Library
                 strret = strret + "\n";
             }
 
-
             //return errocode
             return ErrorCode.NoError;
         }
 
         public ErrorCode CheckReceiveCommandComSet(ref string rcvcmd, ref string comment)
         {
-           string checksum_algo; 
-           string wk_temp;
-           
            string wk;
            string wk2;
-           string wk3;
-           string wk4;
            string wk5;
 
-           string ret_sum;
-           string errorCode;
-          
            string checksum_calss;
-           string rcvcmd_checksum;
         
            int setcmd_size;
            int setcmd_size2 = 5; 
 
-
-           checksum_algo = null;
-           wk_temp = null;
-           wk = null;
-           wk2 = null;
-           wk3 = null;
-           wk4 = null;
-           wk5 = null;
-           ret_sum = null;
-           errorCode = null;
-           checksum_calss = null;
-           rcvcmd_checksum = null;
-
-           checksum_algo = "";
-
            setcmd_size = 0;
 
            comment = "";
-
-           checksum_algo = "@";
 
             setcmd_size = 3;
 
@@ -2023,39 +1912,21 @@ namespace LightControlVELRANEX_Library
             int i;
             byte[] strbyte;
             int bytesum = 0;
-
-            int btold = 0;
-
-            int btonew = 0;
          
             string checksum_result = null;
             string checksum_result2 = null;
-            System.Text.Encoding sjisEnc = null;
-            System.Text.Encoding sjisenc2 = null;
- 
-            checksum_result = "";
-            checksum_result2 = "";
-            sjisEnc = null;
-            sjisenc2 = null;
-
-            sjisEnc = System.Text.Encoding.ASCII;
-            sjisenc2 = System.Text.Encoding.Unicode;
+            System.Text.Encoding sjisEnc = System.Text.Encoding.ASCII;
 
             strbyte = sjisEnc.GetBytes(strcom);
-            checksum_result = sjisEnc.GetString(strbyte);
 
             //byte add
             for(i=0; i < strbyte.Length; i++)
             {
-                btold = bytesum + strbyte[i];
-                bytesum = btold;
-                btold = 0;
+                bytesum = bytesum + strbyte[i];
             }
 
             //get sum
-            btonew = bytesum;
-
-            checksum_result2 = btonew.ToString("X2");
+            checksum_result2 = bytesum.ToString("X2");
 
             checksum_result = checksum_result2.Substring(checksum_result2.Length - 2, 2);
 
@@ -2064,8 +1935,7 @@ namespace LightControlVELRANEX_Library
 
         private string GetFlashModeStr(LightType light)
         {
-            string ret = null;
-            ret  = "";
+            string ret = "";
 
             switch(light)
             {
@@ -2119,8 +1989,7 @@ namespace LightControlVELRANEX_Library
 
         private string GetChannelStr(int c)
         {
-            string ret = null;
-            ret = "";
+            string ret = "";
 
             switch(c)
             {
@@ -2166,8 +2035,7 @@ namespace LightControlVELRANEX_Library
 
         private string GetOnOffStr(OnOffType onoff)
         {
-            string ret = null;
-            ret = "";
+            string ret = "";
 
             switch(onoff)
             {

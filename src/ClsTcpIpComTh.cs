@@ -155,7 +155,7 @@ namespace LightControlVELRANEX_Library
 
                 TimeoutTimer = new System.Windows.Forms.Timer();
                 TimeoutTimer.Tick += new EventHandler(RaceiveTimeout);
-                TimeoutTimer.Interval = (int)(ReceiveRetryTime);
+                TimeoutTimer.Interval = ReceiveRetryTime;
                 TimeoutTimer.Start();
                 retryCnt++;
 
@@ -208,10 +208,8 @@ namespace LightControlVELRANEX_Library
         private void RecieveThread()
         {
             ClsData.ErrorCode returnValue = ClsData.ErrorCode.NoError;
-            MemoryStream ms = null;
-            ms = new MemoryStream();
+            MemoryStream ms = new MemoryStream();
             byte[] buff = new byte[256];
-            IOException myex = null;
             System.Text.Encoding enc = System.Text.Encoding.UTF8;
 
             try  //通信タイムアウトの為
@@ -240,12 +238,11 @@ namespace LightControlVELRANEX_Library
             }
             catch (IOException IOex)
             {
-                myex = IOex;
                 strReceive = "";
                 returnValue = ClsData.ErrorCode.Timeout;
-                ErrorMsg(myex.Message, MessageBoxIcon.Hand, "오류");
+                ErrorMsg(IOex.Message, MessageBoxIcon.Hand, "오류");
             }
-            catch(ObjectDisposedException OBex)
+            catch(ObjectDisposedException)
             {
                 // Abortで終了
                 strReceive = "";
@@ -253,7 +250,7 @@ namespace LightControlVELRANEX_Library
                 ErrorMsg("시간 내에 받을 수 없습니다. 통신 설정을 확인하십시오.", MessageBoxIcon.Hand, "수신 오류");
 
             }
-            catch (InvalidOperationException InEx)
+            catch (InvalidOperationException)
             {
                 // Abortで終了
                 strReceive = "";

@@ -135,7 +135,7 @@ namespace LightControlVELRANEX_Library
 
             UpdateDimmerAndCh(nCh, nValue);
             
-            ErrorCode = (Enum)setting.MakeSendCommand(ref strSendCmd, ref strDisplaySend);
+            ErrorCode = setting.MakeSendCommand(ref strSendCmd, ref strDisplaySend);
 
             
 
@@ -146,8 +146,7 @@ namespace LightControlVELRANEX_Library
 
             Command.Send(strSendCmd);
 
-            bool bRet = false;
-            bRet = Command.ReceiveStart(GetReceiveResult);
+            bool bRet = Command.ReceiveStart(GetReceiveResult);
             if (bRet == false)
             {
                 return false;
@@ -168,7 +167,7 @@ namespace LightControlVELRANEX_Library
             {
                 strDecodeMsg = "";
 
-                ErrorCode = setting.CheckReceiveCommand(ref strRecv, ref strRcvCmd, GetNowSetting(), (Enum)setting.protcol, ref strDecodeMsg);
+                ErrorCode = setting.CheckReceiveCommand(ref strRecv, ref strRcvCmd, GetNowSetting(), setting.protcol, ref strDecodeMsg);
                 my(strRecv, strRcvCmd);
             }
 

@@ -22,7 +22,6 @@ namespace LightControlVELRANEX_Library
         {
             string strIPAddress = null;
             IPAddress[] IpAddrW = null;
-            IPAddress IpAddr = null;
 
             strIPAddress = "";
 
@@ -31,7 +30,6 @@ namespace LightControlVELRANEX_Library
             IpAddrW = Dns.GetHostAddresses(strHostName);
 
             //IPv4 or IPv6の絞込
-            String strIpAddress7 = "";
             foreach (IPAddress ipBuff in IpAddrW)
             { //インタフェースが持つIPアドレスからIPv4と一致するものだけを取得する
                 if (ipBuff.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
@@ -46,7 +44,6 @@ namespace LightControlVELRANEX_Library
 
         public static string ShapeIpAddress(string addrres)
         {
-            bool  flgSuccess = true;
             string strIPAddress = null;
             //IPアドレスを分割
             strIPAddress = "";
@@ -59,7 +56,7 @@ namespace LightControlVELRANEX_Library
             }
             else
             {
-                if (int.TryParse(strPart[0], out Ipintbuf) == flgSuccess)
+                if (int.TryParse(strPart[0], out Ipintbuf))
                 {
                     strIPAddress = String.Format("{0:000}", Ipintbuf);
                 }
