@@ -1483,7 +1483,7 @@ namespace LightControlVELRANEX_Library
             string wk5;
             string wk6;
 
-            string checksum_calss;
+            string checksum_cal;
 
             string resultStr;
             LightType index;
@@ -1545,9 +1545,9 @@ namespace LightControlVELRANEX_Library
                     wk = rcvcmd.Substring(0,rcvcmd.Length - 2);
 
                     //checksum 계산확인
-                    checksum_calss = GetChecksum(wk);
+                    checksum_cal = GetChecksum(wk);
 
-                    if(wk2 != checksum_calss)
+                    if(wk2 != checksum_cal)
                     {
                         comment = "수신 체크섬 오류";
                         return ErrorCode.InvalidRcvChecksum;
@@ -1827,7 +1827,7 @@ namespace LightControlVELRANEX_Library
            string wk2;
            string wk5;
 
-           string checksum_calss;
+           string checksum_cal;
         
            int setcmd_size;
            int setcmd_size2 = 5; 
@@ -1848,9 +1848,9 @@ namespace LightControlVELRANEX_Library
                 wk = rcvcmd.Substring(0,rcvcmd.Length - 2);
 
                 //checksum 계산확인
-                checksum_calss = GetChecksum(wk);
+                checksum_cal = GetChecksum(wk);
 
-                if(wk2 != checksum_calss)
+                if(wk2 != checksum_cal)
                 {
                     comment = "수신 체크섬 오류";
                     return ErrorCode.InvalidRcvChecksum;
@@ -1915,9 +1915,9 @@ namespace LightControlVELRANEX_Library
          
             string checksum_result = null;
             string checksum_result2 = null;
-            System.Text.Encoding sjisEnc = System.Text.Encoding.ASCII;
+            System.Text.Encoding asciiEnc = System.Text.Encoding.ASCII;
 
-            strbyte = sjisEnc.GetBytes(strcom);
+            strbyte = asciiEnc.GetBytes(strcom);
 
             //byte add
             for(i=0; i < strbyte.Length; i++)

@@ -49,7 +49,7 @@ namespace LightControlVELRANEX_Library
         {
             objSck = new TcpClient();
             //デリゲートを受取る関数の作成
-            myReceiveThread = new Thread(new ThreadStart(RecieveThread));
+            myReceiveThread = new Thread(new ThreadStart(ReceiveThread));
             this.Ip_Id = ip;
             portNo = port;
             flgReceiveFinish = false;
@@ -154,7 +154,7 @@ namespace LightControlVELRANEX_Library
                 Console.WriteLine(str);
 
                 TimeoutTimer = new System.Windows.Forms.Timer();
-                TimeoutTimer.Tick += new EventHandler(RaceiveTimeout);
+                TimeoutTimer.Tick += new EventHandler(ReceiveTimeout);
                 TimeoutTimer.Interval = ReceiveRetryTime;
                 TimeoutTimer.Start();
                 retryCnt++;
@@ -190,7 +190,7 @@ namespace LightControlVELRANEX_Library
             if (objStm.CanRead == true)
             {
                 flgReceiveFinish = false;  //受信の開始
-                Thread receiveThread = new Thread(new ThreadStart(RecieveThread));
+                Thread receiveThread = new Thread(new ThreadStart(ReceiveThread));
                 receiveThread.Start();
             }
             else
@@ -205,7 +205,7 @@ namespace LightControlVELRANEX_Library
         }
 
 
-        private void RecieveThread()
+        private void ReceiveThread()
         {
             ClsData.ErrorCode returnValue = ClsData.ErrorCode.NoError;
             MemoryStream ms = new MemoryStream();
@@ -270,7 +270,7 @@ namespace LightControlVELRANEX_Library
             }
         }
 
-        private void RaceiveTimeout(System.Object sender, EventArgs e)
+        private void ReceiveTimeout(System.Object sender, EventArgs e)
         {
             Console.WriteLine("재시도 횟수:" + String.Format("{0:00}", retryCnt));
             if (retryCnt >= RetryCount)

@@ -156,19 +156,18 @@ namespace LightControlVELRANEX_Library
 
         public void GetReceiveResult(Enum returnValue, string strRecv)
         {
-            AddMessageDelegate my = null;
+            AddMessageDelegate addMessage = new AddMessageDelegate(AddMessage);
             string strRcvCmd = null;
             string strDecodeMsg = null;
             Enum ErrorCode = null;
 
-            my = new AddMessageDelegate(AddMessage);
             strRcvCmd = "";
             if (returnValue.Equals( ClsData.ErrorCode.NoError))
             {
                 strDecodeMsg = "";
 
                 ErrorCode = setting.CheckReceiveCommand(ref strRecv, ref strRcvCmd, GetNowSetting(), setting.protcol, ref strDecodeMsg);
-                my(strRecv, strRcvCmd);
+                addMessage(strRecv, strRcvCmd);
             }
 
         }
