@@ -649,7 +649,7 @@ namespace LightControlVELRANEX_Library
         {
             ErrorCode ret = ErrorCode.NoError;
 
-            if (3 == powerSeries)
+            if ((int)PowerType.PowerSeriesPFBR == powerSeries)
             {
                 ret = this.MakeSendCommandPFBR(ref strret, ref comment);
             }
@@ -682,7 +682,7 @@ namespace LightControlVELRANEX_Library
             switch (mode)
             {
                 case (int)ModeType.ModeDimmer:
-                if (8 == channel)		       //채널 지정
+                if ((int)ChannelType.ChAll == channel)		       //채널 지정
                 {
                     return ErrorCode.InvalidChDimmer;
                 }
@@ -737,7 +737,7 @@ namespace LightControlVELRANEX_Library
                 break;
 
                 case (int)ModeType.ModeLight:
-                if (8 == channel)		//채널 지정
+                if ((int)ChannelType.ChAll == channel)		//채널 지정
                 {
                     return ErrorCode.InvalidChFlash;
                 }
@@ -791,7 +791,7 @@ namespace LightControlVELRANEX_Library
                 break;
 
                 case (int)ModeType.ModePowerOnOff:
-                if (8 == channel) 
+                if ((int)ChannelType.ChAll == channel) 
                 {
                     addr_tmp = "FF";
                 }
@@ -903,7 +903,7 @@ namespace LightControlVELRANEX_Library
                 break;
 
                 case (int)ModeType.ModeCheckSettingStatus:
-                if (8 == channel)		       //채널 지정
+                if ((int)ChannelType.ChAll == channel)		       //채널 지정
                 {
                     return ErrorCode.InvalidChCheckStatus;
                 }
@@ -976,7 +976,7 @@ namespace LightControlVELRANEX_Library
             {
                 case (int)ModeType.ModeDimmer:
 
-                if (0 == unit)
+                if ((int)UnitChoice._10bit == unit)
                 {
                     command = "F" + string.Format("{0:0000}", dimmer);
                     comment = "L1" + " 조광 " + string.Format("{0:0000}", dimmer);
@@ -1081,7 +1081,7 @@ namespace LightControlVELRANEX_Library
         {
             Enum ret = null; 
 
-            if(3 == power_series)
+            if((int)PowerType.PowerSeriesPFBR == power_series)
             {
                 ret = this.CheckReceiveCommand_PFBR(ref rcvcmd, ref comment, setting, protcolSet, ref decision);
             }
@@ -1121,7 +1121,7 @@ namespace LightControlVELRANEX_Library
            {
                 if(sendcmd == "@00QV" || sendcmd == "@00QF")
                 {
-                    if(unit == 0)
+                    if(unit == (int)UnitChoice._10bit)
                     {
                         byte_size = 7;
                     }
@@ -1197,7 +1197,7 @@ namespace LightControlVELRANEX_Library
                     {
                         rcvcmd = rcvcmd.Remove(0, 4);
                         
-                        if(unit == 0)
+                        if(unit == (int)UnitChoice._10bit)
                         {
                             if(ProtcolType.ProtcolEia485.Equals(protcolSet))
                             {
@@ -1354,7 +1354,7 @@ namespace LightControlVELRANEX_Library
 
                 if (((CmdSetting)setting).mode == (int)ModeType.ModeDimmer || ((CmdSetting)setting).mode == (int)ModeType.ModePowerOnOff)
                 {
-                    if (8 == channel)		       //채널 지정
+                    if ((int)ChannelType.ChAll == channel)		       //채널 지정
                     {
                         return ErrorCode.InvalidChDimmer;
                     }
@@ -1506,7 +1506,7 @@ namespace LightControlVELRANEX_Library
                 //채널 체크
                 if( ((CmdSetting)setting).mode == (int)ModeType.ModeDimmer || ((CmdSetting)setting).mode == (int)ModeType.ModeLight)
                 {
-                    if( 8 == channel) 
+                    if( (int)ChannelType.ChAll == channel) 
                     {
                         return ErrorCode.InvalidChDimmer;
                     }
@@ -1518,7 +1518,7 @@ namespace LightControlVELRANEX_Library
                 }
                 else if(((CmdSetting)setting).mode == (int)ModeType.ModeCheckSettingStatus)
                 {
-                    if(8 == channel) 
+                    if((int)ChannelType.ChAll == channel) 
                     {
                         return ErrorCode.InvalidChCheckStatus;
                     }
@@ -1746,7 +1746,7 @@ namespace LightControlVELRANEX_Library
             //송신명령
             strcom = "@";
 
-            if (0 == communicationSetting)
+            if ((int)CommunicationSettingType.IpAddress == communicationSetting)
             {
                 addr = "00";
                 string chkIp = ClsUtility.ShapeIpAddress(ipAddressSet);
@@ -1754,42 +1754,42 @@ namespace LightControlVELRANEX_Library
                 comment = "IP주소 설정 " + chkIp;
 
             }
-            else if (1 == communicationSetting)
+            else if ((int)CommunicationSettingType.SubnetMask == communicationSetting)
             {
                 addr = "00";
                 string chkSubNetMask = ClsUtility.ShapeIpAddress(subNetMask);
                 command = "E02" + chkSubNetMask;
                 comment = "서브넷 마스크 설정 " + chkSubNetMask;
             }
-            else if (2 == communicationSetting)
+            else if ((int)CommunicationSettingType.ReceivePort == communicationSetting)
             {
                 addr = "00";
                 string chkRcvPort = string.Format("{0:00000}", receivePortNo);
                 command = "E04" + chkRcvPort;
                 comment = "수신 포트 설정 " + chkRcvPort;
             }
-            else if (3 == communicationSetting)
+            else if ((int)CommunicationSettingType.DefaultGatWay == communicationSetting)
             {
                 addr = "00";
                 string chkDeftaultGateway = ClsUtility.ShapeIpAddress(defaultGateway);
                 command = "E03" + chkDeftaultGateway;
                 comment = "기본 게이트웨이 설정 " + chkDeftaultGateway;
             }
-            else if (4 == communicationSetting)
+            else if ((int)CommunicationSettingType.ReturnAddress == communicationSetting)
             {
                 addr = "00";
                 string chkReturnIpAddress = ClsUtility.ShapeIpAddress(returnIpAddress);
                 command = "E05" + chkReturnIpAddress;
                 comment = "회신 주소 설정 " + chkReturnIpAddress;
             }
-            else if (5 == communicationSetting)
+            else if ((int)CommunicationSettingType.ReturnPort == communicationSetting)
             {
                 addr = "00";
                 string chkReturnPort = string.Format("{0:00000}", returnPortNo);
                 command = "E06" + chkReturnPort;
                 comment = "회신 포트 설정 " + chkReturnPort;
             }
-            else if (6 == communicationSetting)
+            else if ((int)CommunicationSettingType.IpSubnetGateWay == communicationSetting)
             {
                 addr = "00";
                 string chk_ipaddress = ClsUtility.ShapeIpAddress(ipAddressSet);
@@ -1870,12 +1870,12 @@ namespace LightControlVELRANEX_Library
 
             wk5 = rcvcmd.Substring(3,1);
 
-            if(0 == communicationSetting ||
-               1 == communicationSetting ||
-               2 == communicationSetting ||
-               3 == communicationSetting ||
-               4 == communicationSetting ||
-               5 == communicationSetting
+            if((int)CommunicationSettingType.IpAddress == communicationSetting ||
+               (int)CommunicationSettingType.SubnetMask == communicationSetting ||
+               (int)CommunicationSettingType.ReceivePort == communicationSetting ||
+               (int)CommunicationSettingType.DefaultGatWay == communicationSetting ||
+               (int)CommunicationSettingType.ReturnAddress == communicationSetting ||
+               (int)CommunicationSettingType.ReturnPort == communicationSetting
                )
             {
                 if(wk5 == "O")	
